@@ -47,6 +47,17 @@ namespace Microsoft.Office.Interop.OneNote
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		[DispId(1610743819)]
 		void NavigateTo([In][MarshalAs(UnmanagedType.BStr)] string bstrHierarchyObjectID, [In][MarshalAs(UnmanagedType.BStr)] string bstrObjectID = "", [In] bool fNewWindow = false);
+
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		[DispId(1610743826)]
+		void GetSpecialLocation([In] SpecialLocation slToGet, [MarshalAs(UnmanagedType.BStr)] out string pbstrSpecialLocationPath);
+	}
+	[TypeIdentifier("0ea692ee-bb50-4e3c-aef0-356d91732725", "Microsoft.Office.Interop.OneNote.SpecialLocation")]
+	public enum SpecialLocation
+	{
+		slBackUpFolder,
+		slUnfiledNotesSection,
+		slDefaultNotebookFolder
 	}
 	[Guid("226CC8E6-1ED0-4770-A7F1-A80BB4DDF07B")]
 	[TypeIdentifier("0ea692ee-bb50-4e3c-aef0-356d91732725", "Microsoft.Office.Interop.OneNote.NewPageStyle")]

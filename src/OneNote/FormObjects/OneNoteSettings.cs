@@ -237,11 +237,10 @@ namespace OneNote.FormObjects
             }
             else
             {
-                // InsertInNewPage is not cleared here, so a file that set it "True" along with
-                // another placement can leave two flags set.
                 InsertAtCursor = true;
                 InsertInUnfiled = false;
                 PromptForPage = false;
+                InsertInNewPage = false;
                 return false;
             }
         }

@@ -56,6 +56,11 @@ namespace OneNote.Tests
             return doc.SelectNodes(xpath, nsmgr).Cast<XmlNode>().ToArray();
         }
 
+        private string PictureAt(string xpath)
+        {
+            return Select(xpath + "/one:File/@path").Single().Value;
+        }
+
         [Fact]
         public void ReadsTheOpenNotebooks()
         {
@@ -74,6 +79,122 @@ namespace OneNote.Tests
             Assert.Equal("Snag1", books.UnfiledNotes.Pages.Single().Name);
             Assert.True(books.GetSection(ref section, FirstYearId));
             Assert.Equal("First year", section.Name);
+        }
+
+        [Fact]
+        public void InsertsAfterTheCursorParagraph()
+        {
+            API api = new API();
+            Assert.True(api.InsertImageAtCursor(_picture, out bool pageSelected));
+            Assert.True(pageSelected);
+            Assert.Equal("Notes", api.PageInsertedOn);
+            Assert.Equal(_picture, PictureAt("//one:OE[one:T='Second point']/following-sibling::one:OE[1]/one:Image"));
+        }
+
+        [Fact]
+        public void InsertsAtTheEndWithOrWithoutSize()
+        {
+            API api = new API();
+            api.InsertImageAtEnd(_picture);
+            Page notes = api.Notebooks.Notebooks[0].Sections[0].Pages[1];
+            Assert.True(notes.AddPictureAtEnd(_picture, new ImageSize(120, 60)));
+            XmlNode[] images = Select("//one:Page[@name='Notes']/one:Image");
+            Assert.Equal(2, images.Length);
+            Assert.Null(images[0]["one:Size"]);
+            Assert.Equal("120", images[1]["one:Size"].GetAttribute("width"));
+            Assert.Equal(_picture, PictureAt("//one:Page[@name='Notes']/*[last()]"));
+        }
+
+        [Fact]
+        public void AddsANewUnfiledPageWithTheFirstFreeName()
+        {
+            API api = new API();
+            Assert.True(api.AddImageInUnfNotes(_picture));
+            Assert.Equal("Snag2", api.PageInsertedOn);
+            Assert.Equal(_picture, PictureAt("//one:UnfiledNotes/one:Section/one:Page[@name='Snag2']/one:Image"));
+        }
+
+        [Fact]
+        public void PlacesAPictureAtAGivenSpot()
+        {
+            Page agenda = new API().Notebooks.Notebooks[0].Sections[0].Pages[0];
+            Assert.True(agenda.AddPictureAtLocation(_picture, 200, 300));
+            Assert.Equal(_picture, PictureAt("//one:Page[@name='Agenda']/one:Image[one:Position/@x='200' and one:Position/@y='300']"));
+        }
+
+        [Fact]
+        public void DeletesOnlyWhatIsInItsList()
+        {
+            NoteBooks books = new NoteBooks();
+            NoteBook work = books.Notebooks[0];
+            NoteBook personal = books.Notebooks[1];
+            Section meetings = work.Sections[0];
+            SectionGroup archive = work.SectionGroups[0];
+            Section lastYear = archive.Sections[0];
+            SectionGroup older = archive.SectionGroups[0];
+            Section ideas = personal.Sections[0];
+            Page garden = ideas.Pages[0];
+            int objects = Select("//*[@ID]").Length;
+
+            Assert.False(meetings.DeletePage(ref garden));
+            Assert.False(work.DeleteSection(ref ideas));
+            Assert.False(work.DeleteSectionGroup(ref older));
+            Assert.False(archive.DeleteSection(ref meetings));
+            Assert.False(archive.DeleteSectionGroup(ref archive));
+            NoteBook twin = new NoteBooks().Notebooks[1];
+            Assert.False(books.DeleteNoteBook(ref twin));
+            Assert.Equal(objects, Select("//*[@ID]").Length);
+
+            Assert.True(ideas.DeletePage(ref garden));
+            Assert.True(archive.DeleteSectionGroup(ref older));
+            Assert.True(archive.DeleteSection(ref lastYear));
+            Assert.True(work.DeleteSection(ref meetings));
+            Assert.True(work.DeleteSectionGroup(ref archive));
+            Assert.True(books.DeleteNoteBook(ref personal));
+            Assert.Equal(new[] { "Work" }, Select("/one:Notebooks/one:Notebook/descendant-or-self::*[@ID]/@name").Select(name => name.Value));
+        }
+
+        [Fact]
+        public void OpensAPage()
+        {
+            new API().openPage(AgendaId);
+            Assert.Equal(new[] { "Work", "Meetings", "Agenda" }, Select("//*[@isCurrentlyViewed]/@name").Select(name => name.Value));
+        }
+
+        /// <summary>
+        /// Moves the cursor (selected="all") to another spot of the current page, or takes away the
+        /// current page when cursor is null.
+        /// </summary>
+        [Theory]
+        [InlineData("//one:Page[@name='Notes']/one:Title/one:OE/one:T", true, true, "//one:Page[@name='Notes']/*[last()]")]
+        [InlineData("//one:Outline", true, true, "//one:Page[@name='Notes']/one:Image[one:Position/@x='36' and one:Position/@y='86.4']")]
+        [InlineData("//one:OE[one:T='First point']", true, true, "//one:OEChildren/one:OE[last()]/one:Image")]
+        [InlineData("//one:Page[@name='Notes']/one:Title/one:OE", false, true, "//one:UnfiledNotes//one:Page[@name='Snag2']/one:Image")]
+        [InlineData(null, false, false, null)]
+        public void InsertsAtTheCursorSpot(string cursor, bool inserted, bool pageSelected, string picture)
+        {
+            Select("/", (doc, nsmgr) =>
+            {
+                ((XmlElement)doc.SelectSingleNode("//*[@selected='all']", nsmgr)).RemoveAttribute("selected");
+                if (cursor != null)
+                {
+                    ((XmlElement)doc.SelectSingleNode(cursor, nsmgr)).SetAttribute("selected", "all");
+                }
+                else
+                {
+                    foreach (XmlElement viewed in doc.SelectNodes("//*[@isCurrentlyViewed]", nsmgr).Cast<XmlElement>().ToList())
+                    {
+                        viewed.RemoveAttribute("isCurrentlyViewed");
+                    }
+                }
+            });
+            Assert.Equal(inserted, new API().InsertImageAtCursor(_picture, out bool selected));
+            Assert.Equal(pageSelected, selected);
+            Assert.Equal(picture == null ? 0 : 1, Select("//one:Image").Length);
+            if (picture != null)
+            {
+                Assert.Equal(_picture, PictureAt(picture));
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -13,7 +14,8 @@ using Xunit;
 namespace OneNote.Tests
 {
     /// <summary>
-    /// Runs the notebook jobs over a fresh copy of stubs/onenote.xml and reads their results there.
+    /// Runs the notebook jobs over a fresh copy of stubs/onenote.xml, with an ampersand in the
+    /// picture's name and a culture that writes decimals with a comma, and reads their results there.
     /// </summary>
     public class NoteBooksTests : IDisposable
     {
@@ -21,12 +23,14 @@ namespace OneNote.Tests
         private const string AgendaId = "{A1D6C2F0-1B2C-4D3E-8F40-000000000003}{1}{E1}";
 
         private readonly string _store = Path.GetTempFileName();
-        private readonly string _picture = Path.GetTempFileName();
+        private readonly string _picture = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + " & copy.png");
+        private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
 
         public NoteBooksTests()
         {
             File.Copy("onenote.xml", _store, true);
             Environment.SetEnvironmentVariable("ONENOTE_STORE", _store);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             using (Bitmap bitmap = new Bitmap(100, 50))
             {
                 bitmap.Save(_picture, ImageFormat.Png);
@@ -35,6 +39,7 @@ namespace OneNote.Tests
 
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = _culture;
             File.Delete(_store);
             File.Delete(_picture);
         }
@@ -118,8 +123,8 @@ namespace OneNote.Tests
         public void PlacesAPictureAtAGivenSpot()
         {
             Page agenda = new API().Notebooks.Notebooks[0].Sections[0].Pages[0];
-            Assert.True(agenda.AddPictureAtLocation(_picture, 200, 300));
-            Assert.Equal(_picture, PictureAt("//one:Page[@name='Agenda']/one:Image[one:Position/@x='200' and one:Position/@y='300']"));
+            Assert.True(agenda.AddPictureAtLocation(_picture, 200.5f, 300));
+            Assert.Equal(_picture, PictureAt("//one:Page[@name='Agenda']/one:Image[one:Position/@x='200.5' and one:Position/@y='300']"));
         }
 
         [Fact]
@@ -162,14 +167,15 @@ namespace OneNote.Tests
         }
 
         /// <summary>
-        /// Moves the cursor (selected="all") to another spot of the current page, or takes away the
-        /// current page when cursor is null.
+        /// Moves the cursor (selected="all") to another spot of the current page or off it, or takes
+        /// away the current page when cursor is null.
         /// </summary>
         [Theory]
         [InlineData("//one:Page[@name='Notes']/one:Title/one:OE/one:T", true, true, "//one:Page[@name='Notes']/*[last()]")]
         [InlineData("//one:Outline", true, true, "//one:Page[@name='Notes']/one:Image[one:Position/@x='36' and one:Position/@y='86.4']")]
         [InlineData("//one:OE[one:T='First point']", true, true, "//one:OEChildren/one:OE[last()]/one:Image")]
         [InlineData("//one:Page[@name='Notes']/one:Title/one:OE", false, true, "//one:UnfiledNotes//one:Page[@name='Snag2']/one:Image")]
+        [InlineData("//one:Page[@name='Agenda']", false, true, "//one:UnfiledNotes//one:Page[@name='Snag2']/one:Image")]
         [InlineData(null, false, false, null)]
         public void InsertsAtTheCursorSpot(string cursor, bool inserted, bool pageSelected, string picture)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Globalization;
+using System.Security;
 using System.Xml;
 using Microsoft.Office.Interop.OneNote;
 
@@ -61,7 +62,7 @@ namespace OneNote.API
 				nsmgr.AddNamespace("one", OneNoteNamespace.NameSpace);
 				XmlNode page = spageDoc.SelectSingleNode("/one:Page", nsmgr);
 				//Add images to end of page.
-				string imageHTML = "<one:Image><one:File path=\"" + fileLocation + "\" />";
+				string imageHTML = "<one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
 				if (size.Valid)
 				{
 					imageHTML += "<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />";
@@ -115,6 +116,11 @@ namespace OneNote.API
 			var nsmgr = new XmlNamespaceManager(spageDoc.NameTable);
 			nsmgr.AddNamespace("one", OneNoteNamespace.NameSpace);
 			XmlNodeList oeList = spageDoc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
+			// A page without a selected="all" node has no cursor to insert at.
+			if (oeList.Count == 0)
+			{
+				return false;
+			}
 
 			//ignore title object
 			if (oeList[0].ParentNode.ParentNode.LocalName == "Title")
@@ -233,7 +239,7 @@ namespace OneNote.API
 
 				//split the selected text entry and insert the image after it
 				imageHTML = "</one:OE>";
-				imageHTML += "<one:OE><one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>";
+				imageHTML += "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 				imageHTML += "</one:OE><one:OE>";
 				string containerXml = oeList[0].ParentNode.ParentNode.InnerXml;
 				string textXml = oeList[0].ParentNode.InnerXml;
@@ -249,7 +255,7 @@ namespace OneNote.API
 				return true;
 			}
 
-			imageHTML = "<one:OE><one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>";
+			imageHTML = "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 			imageHTML += "</one:OE>";
 			XmlNode changedParentOE = oeList[0].ParentNode;
 			// Anything other than an OEChildren parent is left unchanged and reported as a
@@ -276,7 +282,7 @@ namespace OneNote.API
 			XmlNode page = spageDoc.SelectSingleNode("/one:Page", nsmgr);
 			//Add an image entry at the given position
 			string imageHTML = "<one:Image><one:Position x=\"" + x.ToString(CultureInfo.InvariantCulture) + "\" y=\"" + y.ToString(CultureInfo.InvariantCulture) + "\" />";
-			imageHTML += "<one:File path=\"" + fileLocation + "\" />";
+			imageHTML += "<one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
 			if (size.Valid)
 			{
 				imageHTML += "<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using System.Xml;
 using Microsoft.Office.Interop.OneNote;
 
@@ -98,7 +99,7 @@ namespace OneNote.API
 				_oneNoteApp.UpdatePageContent(spageDoc.OuterXml, DateTime.MinValue, XMLSchema.xs2013);
 
 				XmlNode page = spageDoc.SelectSingleNode("//one:Page", nsmgr);
-				string imageHTML = "<one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>";
+				string imageHTML = "<one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 				page.InnerXml += imageHTML;
 				_oneNoteApp.UpdatePageContent(spageDoc.OuterXml, DateTime.MinValue, XMLSchema.xs2013);
 

@@ -119,9 +119,10 @@ namespace OneNote.FormObjects
             // Counts placement elements set to "True"; a later "True" overrides an earlier one, so
             // the count, not the last value, detects conflicting files.
             ushort setCount = 0;
+            XmlTextReader settingsRead = null;
             try
             {
-                XmlTextReader settingsRead = new XmlTextReader((PreferenceDirectory + File));
+                settingsRead = new XmlTextReader((PreferenceDirectory + File));
                 // Ignoring the DTD keeps a document type declaration in the file from aborting the
                 // read.
                 settingsRead.DtdProcessing = DtdProcessing.Ignore;
@@ -224,6 +225,7 @@ namespace OneNote.FormObjects
 
             catch (Exception Ex)
             {
+                settingsRead?.Close();
                 MessageBox.Show(Ex.Message);
                 // The caller treats false as a signal to rewrite the file.
                 return false;

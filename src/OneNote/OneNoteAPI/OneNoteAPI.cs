@@ -1,6 +1,8 @@
 using Microsoft.Office.Interop.OneNote;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Security;
 using System.Xml;
 
 namespace OneNote.OneNoteAPI
@@ -38,8 +40,8 @@ namespace OneNote.OneNoteAPI
                 PageInsertedOn = selected.Name;
                 PageId = selected.Id;
 
-                // A page that is no longer current after navigation, or a cursor in an unsupported
-                // spot, makes this false.
+                // A page that is no longer current after navigation, or no cursor or one in an
+                // unsupported spot, makes this false.
                 if ((!selected.AddPictureAtCursor(fileLocation)))
                 {
                     // Falls back so the image is not lost; PageInsertedOn and PageId are then
@@ -494,7 +496,7 @@ namespace OneNote.OneNoteAPI
 
                 XmlNode node = doc.SelectSingleNode("/one:Page", nsmgr);
 
-                string image = "<one:Image><one:File path=\"" + fileLocation + "\" />";
+                string image = "<one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
                 if (size.Valid)
                 {
                     image += ("<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />");
@@ -558,9 +560,13 @@ namespace OneNote.OneNoteAPI
 
                 XmlNamespaceManager nsmgr = new XmlNamespaceManager(doc.NameTable);
                 nsmgr.AddNamespace("one", "http://schemas.microsoft.com/office/onenote/2013/onenote");
-                // The node with selected="all" marks the cursor; an empty list makes node[0]
-                // throw.
+                // The node with selected="all" marks the cursor; a page without one has no spot
+                // to insert at.
                 XmlNodeList node = doc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
+                if (node.Count == 0)
+                {
+                    return false;
+                }
                 // A cursor in the title is not a usable spot, so the image goes to the end
                 // instead.
                 if (node[0].ParentNode.ParentNode.LocalName == "Title")
@@ -575,7 +581,7 @@ namespace OneNote.OneNoteAPI
                         {
                             // A non-text object at the cursor: the image is placed at that
                             // object's own position.
-                            return AddPictureAtLocation(fileLocation, float.Parse(tempNode.Attributes["x"].Value), float.Parse(tempNode.Attributes["y"].Value));
+                            return AddPictureAtLocation(fileLocation, float.Parse(tempNode.Attributes["x"].Value, CultureInfo.InvariantCulture), float.Parse(tempNode.Attributes["y"].Value, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -605,13 +611,13 @@ namespace OneNote.OneNoteAPI
                     {
                         if (tempNode.LocalName == "Position")
                         {
-                            nearX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("x")));
-                            nearY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("y")));
+                            nearX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("x"), CultureInfo.InvariantCulture));
+                            nearY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("y"), CultureInfo.InvariantCulture));
                         }
                         if (tempNode.LocalName == "Size")
                         {
-                            sizeX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("width")));
-                            sizeY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("height")));
+                            sizeX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("width"), CultureInfo.InvariantCulture));
+                            sizeY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("height"), CultureInfo.InvariantCulture));
                         }
                     }
 
@@ -622,12 +628,12 @@ namespace OneNote.OneNoteAPI
                     }
                     for (int index = 0; index < positions.Count; index++)
                     {
-                        int posX = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("x")));
-                        int posY = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("y")));
+                        int posX = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("x"), CultureInfo.InvariantCulture));
+                        int posY = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("y"), CultureInfo.InvariantCulture));
                         // Pairs positions and sizes by index, which assumes every positioned
                         // element has a Size in the same order.
-                        int height = (int)Convert.ToDouble(((XmlElement)sizes[index]).GetAttribute("height"));
-                        int width = (int)Convert.ToDouble(((XmlElement)sizes[index]).GetAttribute("width"));
+                        int height = (int)Convert.ToDouble(((XmlElement)sizes[index]).GetAttribute("height"), CultureInfo.InvariantCulture);
+                        int width = (int)Convert.ToDouble(((XmlElement)sizes[index]).GetAttribute("width"), CultureInfo.InvariantCulture);
 
                         if (nearX + imageWidth > posX && nearY + imageHeight > posY)
                         {
@@ -671,7 +677,7 @@ namespace OneNote.OneNoteAPI
 
                     //Create new image area below existing text area 
                     string textAfter = "</one:OE>";
-                    textAfter = (textAfter + "<one:OE><one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>");
+                    textAfter = (textAfter + "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>");
                     textAfter += "</one:OE><one:OE>";
 
                     String oldOutline = node[0].ParentNode.ParentNode.InnerXml;
@@ -693,7 +699,7 @@ namespace OneNote.OneNoteAPI
 
                 // Reached when the cursor element is neither title text nor T, or has no Position
                 // child.
-                string image = "<one:OE><one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>";
+                string image = "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
                 image += "</one:OE>";
 
                 XmlNode parent = node[0].ParentNode;
@@ -718,10 +724,6 @@ namespace OneNote.OneNoteAPI
             return AddPictureAtLocation(fileLocation, x, y, new ImageSize());
         }
 
-        /// <summary>
-        /// x and y are written with the current culture, so a comma decimal separator yields
-        /// invalid coordinates.
-        /// </summary>
         public bool AddPictureAtLocation(string fileLocation, float x, float y, ImageSize size)
         {
 
@@ -735,8 +737,8 @@ namespace OneNote.OneNoteAPI
 
             XmlNode node = doc.SelectSingleNode("/one:Page", nsmgr);
 
-            string image = "<one:Image><one:Position x=\"" + x + "\" y=\"" + y + "\" />";
-            image += "<one:File path=\"" + fileLocation + "\" />";
+            string image = "<one:Image><one:Position x=\"" + x.ToString(CultureInfo.InvariantCulture) + "\" y=\"" + y.ToString(CultureInfo.InvariantCulture) + "\" />";
+            image += "<one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
             if (size.Valid)
             {
                 image += ("<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />");
@@ -873,7 +875,7 @@ namespace OneNote.OneNoteAPI
 
                 XmlNode node = doc.SelectSingleNode("//one:Page", nsmgr);
 
-                string image = "<one:Image><one:File path=\"" + fileLocation + "\" /></one:Image>";
+                string image = "<one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 
                 node.InnerXml += image;
 

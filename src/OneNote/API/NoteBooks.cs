@@ -14,19 +14,19 @@ namespace OneNote.API
             Notebooks = new List<NoteBook>();
             _oneNoteXmlApi = oneNoteApp;
 
-            string str;
+            string hierarchyXml;
 
             // One hsPages call fetches the whole tree down to pages, so each NoteBook gets its
             // full subtree XML without further calls.
-            _oneNoteXmlApi.GetHierarchy(null, HierarchyScope.hsPages, out str, XMLSchema.xs2013);
-            var document = XmlUtils.SafeLoadDocument(str);
+            _oneNoteXmlApi.GetHierarchy(null, HierarchyScope.hsPages, out hierarchyXml, XMLSchema.xs2013);
+            var document = XmlUtils.SafeLoadDocument(hierarchyXml);
             // Only top-level "Notebook" children of the root are kept; other root children are
             // skipped, and an empty hierarchy leaves the list empty.
-            foreach (XmlNode result in document.LastChild.ChildNodes)
+            foreach (XmlNode child in document.LastChild.ChildNodes)
             {
-                if (result.LocalName == "Notebook")
+                if (child.LocalName == "Notebook")
                 {
-                    Notebooks.Add(new NoteBook(result.OuterXml, _oneNoteXmlApi));
+                    Notebooks.Add(new NoteBook(child.OuterXml, _oneNoteXmlApi));
                 }
             }
 

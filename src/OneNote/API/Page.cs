@@ -56,8 +56,8 @@ namespace OneNote.API
 		{
 			try
 			{
-				_oneNoteXmlApi.GetPageContent(Id, out string strPageXML2, PageInfo.piAll);
-				var spageDoc = XmlUtils.SafeLoadDocument(strPageXML2);
+				_oneNoteXmlApi.GetPageContent(Id, out string strPageXML, PageInfo.piAll);
+				var spageDoc = XmlUtils.SafeLoadDocument(strPageXML);
 				var nsmgr = new XmlNamespaceManager(spageDoc.NameTable);
 				nsmgr.AddNamespace("one", OneNoteNamespace.NameSpace);
 				XmlNode page = spageDoc.SelectSingleNode("/one:Page", nsmgr);
@@ -75,15 +75,15 @@ namespace OneNote.API
 				_oneNoteXmlApi.UpdatePageContent(page.OuterXml, DateTime.MinValue, XMLSchema.xs2013);
 
 				//Get the updated page content
-				_oneNoteXmlApi.GetPageContent(Id, out strPageXML2, PageInfo.piAll);
+				_oneNoteXmlApi.GetPageContent(Id, out strPageXML, PageInfo.piAll);
 				//load the updated page content and move to the location of the images
-				var spageDoc2 = XmlUtils.SafeLoadDocument(strPageXML2);
+				var spageDoc2 = XmlUtils.SafeLoadDocument(strPageXML);
 				// The document is freshly loaded, but the prefix lookup still works because nsmgr
 				// only maps "one" to the namespace URI and does not depend on the name table.
-				XmlNodeList oeList = spageDoc2.SelectNodes("//one:Image", nsmgr);
+				XmlNodeList images = spageDoc2.SelectNodes("//one:Image", nsmgr);
 				// The newest image is assumed to be the last one in document order; this throws if
 				// the page has no image.
-				_oneNoteXmlApi.NavigateTo(Id, ((XmlElement)oeList[oeList.Count - 1]).GetAttribute("objectID"));
+				_oneNoteXmlApi.NavigateTo(Id, ((XmlElement)images[images.Count - 1]).GetAttribute("objectID"));
 			}
 			catch (Exception ex)
 			{
@@ -111,28 +111,28 @@ namespace OneNote.API
 				return false;
 			}
 			//Find the insertion point
-			_oneNoteXmlApi.GetPageContent(Id, out string strPageXML2, PageInfo.piAll);
-			var spageDoc = XmlUtils.SafeLoadDocument(strPageXML2);
+			_oneNoteXmlApi.GetPageContent(Id, out string strPageXML, PageInfo.piAll);
+			var spageDoc = XmlUtils.SafeLoadDocument(strPageXML);
 			var nsmgr = new XmlNamespaceManager(spageDoc.NameTable);
 			nsmgr.AddNamespace("one", OneNoteNamespace.NameSpace);
-			XmlNodeList oeList = spageDoc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
+			XmlNodeList selectedNodes = spageDoc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
 			// A page without a selected="all" node has no cursor to insert at.
-			if (oeList.Count == 0)
+			if (selectedNodes.Count == 0)
 			{
 				return false;
 			}
 
 			//ignore title object
-			if (oeList[0].ParentNode.ParentNode.LocalName == "Title")
+			if (selectedNodes[0].ParentNode.ParentNode.LocalName == "Title")
 			{
 				return AddPictureAtEnd(fileLocation);
 			}
 
 			string imageHTML;
-			if (oeList[0].LocalName != "T")
+			if (selectedNodes[0].LocalName != "T")
 			{
 				//if it's a ink selection and has a location node, then we are inserting into the page and not a textbox.
-				foreach (XmlNode n in oeList[0].ChildNodes)
+				foreach (XmlNode n in selectedNodes[0].ChildNodes)
 				{
 					// Only a direct Position child of the selected node counts; without one,
 					// control falls through to the OEChildren case below.
@@ -142,7 +142,7 @@ namespace OneNote.API
 					}
 				}
 			}
-			else if (oeList[0].LocalName == "T")
+			else if (selectedNodes[0].LocalName == "T")
 			{
 				Bitmap bitmap = new Bitmap(fileLocation);
 				int outlineX = 0;
@@ -241,8 +241,8 @@ namespace OneNote.API
 				imageHTML = "</one:OE>";
 				imageHTML += "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 				imageHTML += "</one:OE><one:OE>";
-				string containerXml = oeList[0].ParentNode.ParentNode.InnerXml;
-				string textXml = oeList[0].ParentNode.InnerXml;
+				string containerXml = selectedNodes[0].ParentNode.ParentNode.InnerXml;
+				string textXml = selectedNodes[0].ParentNode.InnerXml;
 				// InnerXml repeats the namespace declaration on every child, so it is stripped so
 				// that the text matches the container's InnerXml in the Replace below.
 				textXml = textXml.Replace(" xmlns:one=\"" + OneNoteNamespace.NameSpace + "\"", "");
@@ -250,14 +250,14 @@ namespace OneNote.API
 				// Replace acts on every occurrence of the text, so identical text elsewhere in the
 				// container is split too.
 				containerXml = containerXml.Replace(textXml, textWithImage);
-				oeList[0].ParentNode.ParentNode.InnerXml = containerXml;
+				selectedNodes[0].ParentNode.ParentNode.InnerXml = containerXml;
 				_oneNoteXmlApi.UpdatePageContent(spageDoc.OuterXml, DateTime.MinValue, XMLSchema.xs2013);
 				return true;
 			}
 
 			imageHTML = "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
 			imageHTML += "</one:OE>";
-			XmlNode changedParentOE = oeList[0].ParentNode;
+			XmlNode changedParentOE = selectedNodes[0].ParentNode;
 			// Anything other than an OEChildren parent is left unchanged and reported as a
 			// failure.
 			if (changedParentOE.LocalName == "OEChildren")
@@ -275,8 +275,8 @@ namespace OneNote.API
 		}
 		public bool AddPictureAtLocation(string fileLocation, float x, float y, ImageSize size)
 		{
-			_oneNoteXmlApi.GetPageContent(Id, out string strPageXML2, PageInfo.piAll, XMLSchema.xs2013);
-			var spageDoc = XmlUtils.SafeLoadDocument(strPageXML2);
+			_oneNoteXmlApi.GetPageContent(Id, out string strPageXML, PageInfo.piAll, XMLSchema.xs2013);
+			var spageDoc = XmlUtils.SafeLoadDocument(strPageXML);
 			var nsmgr = new XmlNamespaceManager(spageDoc.NameTable);
 			nsmgr.AddNamespace("one", OneNoteNamespace.NameSpace);
 			XmlNode page = spageDoc.SelectSingleNode("/one:Page", nsmgr);
@@ -292,12 +292,12 @@ namespace OneNote.API
 			_oneNoteXmlApi.UpdatePageContent(page.OuterXml, DateTime.MinValue, XMLSchema.xs2013);
 			
 			//Get the updated page content
-			_oneNoteXmlApi.GetPageContent(Id, out strPageXML2, PageInfo.piAll, XMLSchema.xs2013);
+			_oneNoteXmlApi.GetPageContent(Id, out strPageXML, PageInfo.piAll, XMLSchema.xs2013);
 			//load the updated page content and find the images
-			var spageDoc2 = XmlUtils.SafeLoadDocument(strPageXML2);
-			XmlNodeList oeList = spageDoc2.SelectNodes("//one:Image", nsmgr);
+			var spageDoc2 = XmlUtils.SafeLoadDocument(strPageXML);
+			XmlNodeList images = spageDoc2.SelectNodes("//one:Image", nsmgr);
 			//select the last entry
-			_oneNoteXmlApi.NavigateTo(Id, ((XmlElement)oeList[oeList.Count - 1]).GetAttribute("objectID"));
+			_oneNoteXmlApi.NavigateTo(Id, ((XmlElement)images[images.Count - 1]).GetAttribute("objectID"));
 
 			return true;
 		}

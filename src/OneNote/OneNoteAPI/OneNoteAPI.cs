@@ -510,9 +510,9 @@ namespace OneNote.OneNoteAPI
 
                 _oneNoteXmlApi.UpdatePageContent(node.OuterXml, DateTime.MinValue, XMLSchema.xs2013, false);
 
-                string idk;
-                _oneNoteXmlApi.GetPageContent(Id, out idk, PageInfo.piAll, XMLSchema.xs2013);
-                doc.LoadXml(idk);
+                string updatedXml;
+                _oneNoteXmlApi.GetPageContent(Id, out updatedXml, PageInfo.piAll, XMLSchema.xs2013);
+                doc.LoadXml(updatedXml);
                 XmlNodeList nodes = doc.SelectNodes("//one:Image", nsmgr);
                 // The image just added is assumed to be the last one in document order.
                 _oneNoteXmlApi.NavigateTo(Id, ((XmlElement)nodes[nodes.Count - 1]).GetAttribute("objectID"));
@@ -562,20 +562,20 @@ namespace OneNote.OneNoteAPI
                 nsmgr.AddNamespace("one", "http://schemas.microsoft.com/office/onenote/2013/onenote");
                 // The node with selected="all" marks the cursor; a page without one has no spot
                 // to insert at.
-                XmlNodeList node = doc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
-                if (node.Count == 0)
+                XmlNodeList selectedNodes = doc.SelectNodes("//*[@selected=\"all\"]", nsmgr);
+                if (selectedNodes.Count == 0)
                 {
                     return false;
                 }
                 // A cursor in the title is not a usable spot, so the image goes to the end
                 // instead.
-                if (node[0].ParentNode.ParentNode.LocalName == "Title")
+                if (selectedNodes[0].ParentNode.ParentNode.LocalName == "Title")
                 {
                     return AddPictureAtEnd(fileLocation);
                 }
-                else if (node[0].LocalName != "T")
+                else if (selectedNodes[0].LocalName != "T")
                 {
-                    foreach (XmlNode tempNode in node[0].ChildNodes)
+                    foreach (XmlNode tempNode in selectedNodes[0].ChildNodes)
                     {
                         if (tempNode.LocalName == "Position")
                         {
@@ -585,7 +585,7 @@ namespace OneNote.OneNoteAPI
                         }
                     }
                 }
-                else if (node[0].LocalName == "T")
+                else if (selectedNodes[0].LocalName == "T")
                 {
                     System.Drawing.Bitmap img = new System.Drawing.Bitmap(fileLocation);
 
@@ -680,8 +680,8 @@ namespace OneNote.OneNoteAPI
                     textAfter = (textAfter + "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>");
                     textAfter += "</one:OE><one:OE>";
 
-                    String oldOutline = node[0].ParentNode.ParentNode.InnerXml;
-                    String oldNode = node[0].ParentNode.InnerXml;
+                    String oldOutline = selectedNodes[0].ParentNode.ParentNode.InnerXml;
+                    String oldNode = selectedNodes[0].ParentNode.InnerXml;
                     // InnerXml carries a namespace declaration that the outline text lacks, so it
                     // is stripped before searching.
                     oldNode = oldNode.Replace(" xmlns:one=\"http://schemas.microsoft.com/office/onenote/2013/onenote\"", "");
@@ -689,7 +689,7 @@ namespace OneNote.OneNoteAPI
                     // A plain string replace: every identical occurrence of the paragraph text in
                     // the outline is changed.
                     oldOutline = oldOutline.Replace(oldNode, newNode);
-                    node[0].ParentNode.ParentNode.InnerXml = oldOutline;
+                    selectedNodes[0].ParentNode.ParentNode.InnerXml = oldOutline;
 
                     _oneNoteXmlApi.UpdatePageContent(doc.OuterXml, new DateTime(), XMLSchema.xs2013, false);
 
@@ -702,7 +702,7 @@ namespace OneNote.OneNoteAPI
                 string image = "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
                 image += "</one:OE>";
 
-                XmlNode parent = node[0].ParentNode;
+                XmlNode parent = selectedNodes[0].ParentNode;
 
                 // Only appends inside an OEChildren list; any other parent reports failure.
                 if (parent.LocalName == "OEChildren")
@@ -884,8 +884,8 @@ namespace OneNote.OneNoteAPI
                 _oneNoteXmlApi.GetPageContent(pageId, out xml, PageInfo.piAll, XMLSchema.xs2013);
                 doc.LoadXml(xml);
                 // The new page holds only this image, so the first Image is it.
-                XmlElement test = (XmlElement)doc.SelectSingleNode("//one:Image", nsmgr);
-                _oneNoteXmlApi.NavigateTo(pageId, test.GetAttribute("objectID"), false);
+                XmlElement newImage = (XmlElement)doc.SelectSingleNode("//one:Image", nsmgr);
+                _oneNoteXmlApi.NavigateTo(pageId, newImage.GetAttribute("objectID"), false);
 
             }
             catch (Exception)

@@ -153,7 +153,7 @@ namespace OneNote.API
 				int imageHeight = bitmap.Height;
 				// Kept so that shrinking the height can recompute the width; an image of zero
 				// height would give an infinite or NaN ratio.
-				double aspectRatio = (double)imageWidth / (double)imageHeight;
+				double aspectRatio = (double)imageWidth / imageHeight;
 				bitmap.Dispose();
 
 				XmlNodeList positions = spageDoc.SelectNodes("//one:Position", nsmgr);

@@ -43,7 +43,7 @@ namespace OneNote.FormObjects
             {
                 worked = Read();
             }
-            if ((worked == false))
+            if (!worked)
             {
                 // By this point a failed Read has already reset the placement to insert-at-cursor,
                 // so the rewritten file holds that default plus whatever other values were read.
@@ -57,7 +57,7 @@ namespace OneNote.FormObjects
         /// </summary>
         public static void WriteXmlSettings()
         {
-            if ((!Directory.Exists(PreferenceDirectory)))
+            if (!Directory.Exists(PreferenceDirectory))
             {
                 // Only the directory is created here; the file itself is created or overwritten by
                 // the writer.
@@ -66,7 +66,7 @@ namespace OneNote.FormObjects
 
             try
             {
-                XmlTextWriter settingsWrite = new XmlTextWriter((PreferenceDirectory + File), System.Text.Encoding.UTF8);
+                XmlTextWriter settingsWrite = new XmlTextWriter(PreferenceDirectory + File, System.Text.Encoding.UTF8);
                 settingsWrite.Formatting = Formatting.Indented;
                 settingsWrite.WriteStartElement("output_config");
 
@@ -93,11 +93,11 @@ namespace OneNote.FormObjects
                 settingsWrite.WriteEndElement();
 
                 settingsWrite.WriteStartElement("SectionName");
-                settingsWrite.WriteString(Convert.ToString(SectionName));
+                settingsWrite.WriteString(SectionName);
                 settingsWrite.WriteEndElement();
 
                 settingsWrite.WriteStartElement("SectionId");
-                settingsWrite.WriteString(Convert.ToString(SectionId));
+                settingsWrite.WriteString(SectionId);
                 settingsWrite.WriteEndElement();
 
                 // Closes output_config; every setting is a direct child of this one root element.
@@ -122,11 +122,11 @@ namespace OneNote.FormObjects
             XmlTextReader settingsRead = null;
             try
             {
-                settingsRead = new XmlTextReader((PreferenceDirectory + File));
+                settingsRead = new XmlTextReader(PreferenceDirectory + File);
                 // Ignoring the DTD keeps a document type declaration in the file from aborting the
                 // read.
                 settingsRead.DtdProcessing = DtdProcessing.Ignore;
-                while ((settingsRead.Read()))
+                while (settingsRead.Read())
                 {
                     if (settingsRead.NodeType == XmlNodeType.Element)
                     {

@@ -42,7 +42,7 @@ namespace OneNote.OneNoteAPI
 
                 // A page that is no longer current after navigation, or no cursor or one in an
                 // unsupported spot, makes this false.
-                if ((!selected.AddPictureAtCursor(fileLocation)))
+                if (!selected.AddPictureAtCursor(fileLocation))
                 {
                     // Falls back so the image is not lost; PageInsertedOn and PageId are then
                     // overwritten with the unfiled values.
@@ -163,8 +163,8 @@ namespace OneNote.OneNoteAPI
 
         public ImageSize()
         {
-            Width = 0.ToString();
-            Height = 0.ToString();
+            Width = "0";
+            Height = "0";
             Valid = false;
         }
 
@@ -267,7 +267,7 @@ namespace OneNote.OneNoteAPI
         /// </summary>
         public bool DeleteSection(ref Section sect)
         {
-            if ((Sections.Remove(sect)))
+            if (Sections.Remove(sect))
             {
                 _oneNoteXmlApi.DeleteHierarchy(sect.Id, DateTime.MinValue, false);
                 return true;
@@ -281,7 +281,7 @@ namespace OneNote.OneNoteAPI
 
         public bool DeleteSectionGroup(ref SectionGroup sectGroup)
         {
-            if ((SectionGroups.Remove(sectGroup)))
+            if (SectionGroups.Remove(sectGroup))
             {
                 _oneNoteXmlApi.DeleteHierarchy(sectGroup.Id, DateTime.MinValue, false);
                 return true;
@@ -365,7 +365,7 @@ namespace OneNote.OneNoteAPI
 
         public bool DeleteNoteBook(ref NoteBook book)
         {
-            if ((Notebooks.Remove(book)))
+            if (Notebooks.Remove(book))
             {
                 _oneNoteXmlApi.DeleteHierarchy(book.Id, DateTime.MinValue, false);
                 return true;
@@ -499,7 +499,7 @@ namespace OneNote.OneNoteAPI
                 string image = "<one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
                 if (size.Valid)
                 {
-                    image += ("<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />");
+                    image += "<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />";
                 }
 
                 image += "</one:Image>";
@@ -611,13 +611,13 @@ namespace OneNote.OneNoteAPI
                     {
                         if (tempNode.LocalName == "Position")
                         {
-                            nearX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("x"), CultureInfo.InvariantCulture));
-                            nearY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("y"), CultureInfo.InvariantCulture));
+                            nearX = (int)Convert.ToDouble(((XmlElement)tempNode).GetAttribute("x"), CultureInfo.InvariantCulture);
+                            nearY = (int)Convert.ToDouble(((XmlElement)tempNode).GetAttribute("y"), CultureInfo.InvariantCulture);
                         }
                         if (tempNode.LocalName == "Size")
                         {
-                            sizeX = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("width"), CultureInfo.InvariantCulture));
-                            sizeY = (int)(Convert.ToDouble(((XmlElement)tempNode).GetAttribute("height"), CultureInfo.InvariantCulture));
+                            sizeX = (int)Convert.ToDouble(((XmlElement)tempNode).GetAttribute("width"), CultureInfo.InvariantCulture);
+                            sizeY = (int)Convert.ToDouble(((XmlElement)tempNode).GetAttribute("height"), CultureInfo.InvariantCulture);
                         }
                     }
 
@@ -628,8 +628,8 @@ namespace OneNote.OneNoteAPI
                     }
                     for (int index = 0; index < positions.Count; index++)
                     {
-                        int posX = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("x"), CultureInfo.InvariantCulture));
-                        int posY = (int)(Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("y"), CultureInfo.InvariantCulture));
+                        int posX = (int)Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("x"), CultureInfo.InvariantCulture);
+                        int posY = (int)Convert.ToDouble(((XmlElement)positions[index]).GetAttribute("y"), CultureInfo.InvariantCulture);
                         // Pairs positions and sizes by index, which assumes every positioned
                         // element has a Size in the same order.
                         int height = (int)Convert.ToDouble(((XmlElement)sizes[index]).GetAttribute("height"), CultureInfo.InvariantCulture);
@@ -669,15 +669,15 @@ namespace OneNote.OneNoteAPI
                         {
                             if (tempNode.LocalName == "Size")
                             {
-                                tempNode.Attributes["width"].Value = (imageWidth).ToString();
-                                tempNode.Attributes["height"].Value = (imageHeight).ToString();
+                                tempNode.Attributes["width"].Value = imageWidth.ToString();
+                                tempNode.Attributes["height"].Value = imageHeight.ToString();
                             }
                         }
                     }
 
                     //Create new image area below existing text area 
                     string textAfter = "</one:OE>";
-                    textAfter = (textAfter + "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>");
+                    textAfter += "<one:OE><one:Image><one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" /></one:Image>";
                     textAfter += "</one:OE><one:OE>";
 
                     String oldOutline = selectedNodes[0].ParentNode.ParentNode.InnerXml;
@@ -691,7 +691,7 @@ namespace OneNote.OneNoteAPI
                     oldOutline = oldOutline.Replace(oldNode, newNode);
                     selectedNodes[0].ParentNode.ParentNode.InnerXml = oldOutline;
 
-                    _oneNoteXmlApi.UpdatePageContent(doc.OuterXml, new DateTime(), XMLSchema.xs2013, false);
+                    _oneNoteXmlApi.UpdatePageContent(doc.OuterXml, DateTime.MinValue, XMLSchema.xs2013, false);
 
                     return true;
 
@@ -741,7 +741,7 @@ namespace OneNote.OneNoteAPI
             image += "<one:File path=\"" + SecurityElement.Escape(fileLocation) + "\" />";
             if (size.Valid)
             {
-                image += ("<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />");
+                image += "<one:Size width=\"" + size.Width + "\" height=\"" + size.Height + "\" />";
             }
             image += "</one:Image>";
 
@@ -819,7 +819,7 @@ namespace OneNote.OneNoteAPI
 
         public bool DeletePage(ref Page page)
         {
-            if ((Pages.Remove(page)))
+            if (Pages.Remove(page))
             {
                 _oneNoteXmlApi.DeleteHierarchy(page.Id, DateTime.MinValue, false);
                 return true;

@@ -29,10 +29,6 @@ namespace OneNote.API
                     Notebooks.Add(new NoteBook(child.OuterXml, _oneNoteXmlApi));
                 }
             }
-
-            var xmlNamespaceManager = new XmlNamespaceManager(document.NameTable);
-
-            xmlNamespaceManager.AddNamespace("one", OneNoteNamespace.NameSpace);
         }
 
         /// <summary>
